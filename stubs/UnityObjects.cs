@@ -208,7 +208,6 @@ namespace UnityEngine
         public static void PlayFrame(params Event[] events)
         {
             frameCount++;
-            Input.KeysDown.Clear();
             foreach (Event inputEvent in events)
             {
                 if (inputEvent.type == EventType.KeyDown)
