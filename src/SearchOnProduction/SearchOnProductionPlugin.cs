@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Reflection;
 using BepInEx;
 using BepInEx.Logging;
@@ -67,7 +68,7 @@ namespace NORRONEX.SearchOnProduction
     {
         [HarmonyPrefix]
         [HarmonyPriority(Priority.First)]
-        private static void Prefix(InventoryGui __instance, ref System.Collections.Generic.List<Recipe> recipes)
+        private static void Prefix(InventoryGui __instance, ref List<Recipe> recipes)
         {
             SearchToolbarLayout.SetFallback(__instance, false);
             SearchOverlay.FilterRecipes(ref recipes);
